@@ -1,0 +1,357 @@
+using System;
+using System.IO.Ports;
+using System.Globalization;
+using System.Threading;
+using System.Linq;
+
+/// <summary>
+/// Driver for the serial card reader. Unsolicited frames that start with 0x28 carry a hex tag ID
+/// and raise OnIdTag. Any other data is taken as the reply to the last command sent with Posli, and
+/// is reported through VysledekOperace, ReadData and OperaceDokoncena.
+/// </summary>
+class ID906H : IDisposable
+{
+    public SerialPort serialPort;
+    private string portName = "COM1";
+    private int bytesCount = 4;
+    private string rxdata;
+    private Stavy stav;
+    private bool ZpracovavamKartu = false;
+    private SynchronizationContext context;
+
+    public enum StavyKomunikace
+    {
+        OK = 0,
+        Chyba = 1,
+    }
+
+    public delegate void IdTagEventHandler(object source, ulong IdTag);
+
+    public event IdTagEventHandler OnIdTag;
+
+    public ulong IdTag;
+    public bool OperaceDokoncena;
+    public int VysledekOperace;
+    public byte[] ReadData;
+    private uint crc;
+
+    private enum Stavy
+    {
+        Klid = 0,
+        PrijataHlavicka = 1,
+        PrijataData = 2,
+    }
+
+    public ID906H()
+    {
+        // Captures the creating thread's context, so OnIdTag runs on the UI thread when the object
+        // is built there. Without a context, a default one is used, which posts to the thread
+        // pool.
+        context = SynchronizationContext.Current;
+        if (context == null)
+        {
+            context = new SynchronizationContext();
+        }
+    }
+
+    public string ComPort
+    {
+        set
+        {
+            portName = value;
+
+            // Changing the port while it is open reopens it at once, so an exception from Open can
+            // come out of this setter.
+            if (serialPort != null)
+            {
+                Close();
+                Open();
+            }
+        }
+        get { return portName; }
+    }
+
+    public int BytesCount
+    {
+        set { bytesCount = value; }
+        get { return bytesCount; }
+    }
+
+    public void Dispose()
+    {
+        if (serialPort != null)
+            Close();
+    }
+
+    public void Open(string ComPort)
+    {
+        portName = ComPort;
+        Open();
+    }
+
+    public void Open()
+    {
+        Close();
+        init();
+
+        if (portName != "")
+        {
+            try
+            {
+                serialPort = new SerialPort(portName, 9600, Parity.None, 8, StopBits.One);
+                serialPort.DataReceived += new
+                    SerialDataReceivedEventHandler(serialPort_DataReceived);
+                serialPort.Open();
+            }
+            catch (Exception ex)
+            {
+                serialPort = null;
+                throw new Exception("Unable to open serial port [" + portName + "]", ex);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The field is not cleared after disposal, so callers that test serialPort for null still see
+    /// the disposed object.
+    /// </summary>
+    public void Close()
+    {
+        if (serialPort != null)
+        {
+            serialPort.Close();
+            serialPort.Dispose();
+        }
+    }
+
+    private void init()
+    {
+        stav = Stavy.Klid;
+        rxdata = string.Empty;
+    }
+
+    private void serialPort_DataReceived(object sender, SerialDataReceivedEventArgs e)
+    {
+        // The serial library raises DataReceived on a worker thread; this flag skips overlapping
+        // calls instead of queuing them. Bytes left unread by a skipped call stay in the buffer
+        // until the next event.
+        if (ZpracovavamKartu)
+            return;
+
+        ZpracovavamKartu = true;
+
+        try
+        {
+            if (serialPort.IsOpen && serialPort.BytesToRead > 0)
+            {
+                int count = serialPort.BytesToRead;
+                byte[] data = new byte[count];
+                serialPort.Read(data, 0, count);
+
+                // The first byte of each received chunk decides how the whole chunk is treated, so
+                // a tag frame split so that a chunk starts mid-frame goes to the reply branch
+                // instead.
+                if (data.Count() > 0 && data[0] == 0x28)
+                {
+                    for (int i = 0; i < data.Length; ++i)
+                    {
+                        switch (stav)
+                        {
+                            case Stavy.Klid:
+                                if (data[i] == 0x28)
+                                {
+                                    rxdata = string.Empty;
+                                    stav = Stavy.PrijataHlavicka;
+                                }
+                                break;
+
+                            case Stavy.PrijataHlavicka:
+                                char c = ((char)data[i]);
+                                if ((c >= '0' && c <= '9') || (c >= 'A' && c <= 'F'))
+                                {
+                                    rxdata += c;
+
+                                    if (rxdata.Length == bytesCount * 2)
+                                    {
+                                        stav = Stavy.PrijataData;
+                                    }
+                                }
+                                else if (c == 0x29)
+                                {
+                                    stav = Stavy.PrijataData;
+                                    // The closing byte is stepped back onto, so PrijataData
+                                    // handles it; a short ID is accepted. Any other character
+                                    // resets the parser and is re-read in the Klid state.
+                                    i--;
+                                }
+                                else
+                                {
+                                    init();
+                                    i--;
+                                }
+                                break;
+
+                            case Stavy.PrijataData:
+                                if (data[i] == 0x29)
+                                {
+                                    // The ID is parsed as hexadecimal, and IdTag is read later by
+                                    // the posted delegate. A newer tag could overwrite it before
+                                    // that delegate runs.
+                                    if (ulong.TryParse(rxdata, NumberStyles.HexNumber, null, out IdTag))
+                                    {
+                                        context.Post(delegate
+                                        {
+                                            PrijatIdTag(IdTag);
+                                        }, null);
+                                    }
+                                    init();
+                                }
+                                else
+                                {
+                                    init();
+                                }
+                                break;
+                        }
+                    }
+                }
+                else
+                {
+                    try
+                    {
+                        // Reply layout: the command letter is at offset 1, read data is at offsets
+                        // 11 to 14, and a write reply carries 'O','K' at offsets 10 and 11. A
+                        // reply shorter than this throws, but the finally still marks the
+                        // operation complete.
+                        if (data[1] == 'R')
+                        {
+                            VysledekOperace = 1;
+                            ReadData = new byte[4] { data[11], data[12], data[13], data[14] };
+                        }
+                        else if (data[1] == 'W')
+                        {
+                            if (data[10] != 'O' || data[11] != 'K')
+                            {
+                                VysledekOperace = -1;
+                            }
+                            else
+                            {
+                                VysledekOperace = 1;
+                            }
+                        }
+                        else
+                        {
+                            VysledekOperace = 0;
+                        }
+                    }
+                    finally
+                    {
+                        OperaceDokoncena = true;
+                    }
+                }
+            }
+        }
+        finally
+        {
+            ZpracovavamKartu = false;
+        }
+    }
+
+    private void PrijatIdTag(ulong IdTag)
+    {
+        if (OnIdTag != null) OnIdTag(this, IdTag);
+    }
+
+    /// <summary>
+    /// Frame layout: STX 0x02, command letter, eight card-ID bytes most significant first, block
+    /// address, four data bytes for 'W' only, two zero bytes, then ETX 0x03. That gives 18 bytes
+    /// for a write and 14 for a read.
+    /// </summary>
+    public void Posli(char prikaz, ulong cisloKarty, byte adresaBloku, byte[] writeData)
+    {
+        serialPort.WriteTimeout = 300;
+        serialPort.ReadTimeout = 300;
+
+        byte[] TxBuff = new byte[128];
+
+        // The CRC starts at 0xFFFF, but the two bytes before ETX are always sent as zero.
+        crc = 0xffff;
+
+        TxBuff[0] = 0x02;
+        TxBuff[1] = Convert.ToByte(prikaz);
+        byte[] cNum = new byte[8];
+        long i = (long)cisloKarty;
+
+        cNum[0] = (byte)(i >> 56);
+        cNum[1] = (byte)(i >> 48);
+        cNum[2] = (byte)(i >> 40);
+        cNum[3] = (byte)(i >> 32);
+        cNum[4] = (byte)(i >> 24);
+        cNum[5] = (byte)(i >> 16);
+        cNum[6] = (byte)(i >> 8);
+        cNum[7] = (byte)(i);
+
+        TxBuff[2] = cNum[0];
+        TxBuff[3] = cNum[1];
+        TxBuff[4] = cNum[2];
+        TxBuff[5] = cNum[3];
+        TxBuff[6] = cNum[4];
+        TxBuff[7] = cNum[5];
+        TxBuff[8] = cNum[6];
+        TxBuff[9] = cNum[7];
+
+        TxBuff[10] = adresaBloku;
+
+        if (prikaz == 'W')
+        {
+            TxBuff[11] = writeData[0];
+            TxBuff[12] = writeData[1];
+            TxBuff[13] = writeData[2];
+            TxBuff[14] = writeData[3];
+
+            TxBuff[15] = 0x00;
+            TxBuff[16] = 0x00;
+            TxBuff[17] = 0x03;
+
+            // A write timeout is ignored; the caller then sees no reply and its wait loop times
+            // out.
+            try
+            {
+                serialPort.Write(TxBuff, 0, 18);
+            }
+            catch (TimeoutException)
+            {
+            }
+        }
+        else
+        {
+            TxBuff[11] = 0x00;
+            TxBuff[12] = 0x00;
+            TxBuff[13] = 0x03;
+
+            try
+            {
+                serialPort.Write(TxBuff, 0, 14);
+            }
+            catch (TimeoutException)
+            {
+            }
+        }
+    }
+
+    /// <summary>
+    /// Reflected CRC-16 update with polynomial 0x8408, least significant bit first, applied one
+    /// byte at a time.
+    /// </summary>
+    private void CalcCrc(byte c)
+    {
+        crc ^= c;
+
+        for (int i = 0; i < 8; i++)
+        {
+            if (Convert.ToBoolean(crc & 1))
+                crc = (crc >> 1) ^ 0x8408;
+            else
+                crc >>= 1;
+        }
+    }
+}
