@@ -18,6 +18,7 @@ class ID906H : IDisposable
     private Stavy stav;
     private bool ZpracovavamKartu = false;
     private SynchronizationContext context;
+    private Timer pollTimer;
 
     public enum StavyKomunikace
     {
@@ -102,6 +103,10 @@ class ID906H : IDisposable
                 serialPort.DataReceived += new
                     SerialDataReceivedEventHandler(serialPort_DataReceived);
                 serialPort.Open();
+
+                // Mono's SerialPort never raises DataReceived, so there the open port is polled.
+                if (Type.GetType("Mono.Runtime") != null)
+                    pollTimer = new Timer(PollSerialPort, null, 5, 5);
             }
             catch (Exception ex)
             {
@@ -117,10 +122,29 @@ class ID906H : IDisposable
     /// </summary>
     public void Close()
     {
+        // The lock waits for a poll in progress, so none runs on the port once it is closed.
+        lock (this)
+        {
+            if (pollTimer != null)
+            {
+                pollTimer.Dispose();
+                pollTimer = null;
+            }
+        }
+
         if (serialPort != null)
         {
             serialPort.Close();
             serialPort.Dispose();
+        }
+    }
+
+    private void PollSerialPort(object state)
+    {
+        lock (this)
+        {
+            if (pollTimer != null)
+                serialPort_DataReceived(serialPort, null);
         }
     }
 

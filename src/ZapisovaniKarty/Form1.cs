@@ -23,7 +23,7 @@ namespace ZapisovaniKarty
             var ports = SerialPort.GetPortNames();
             foreach (string port in ports)
             {
-                comboBox_ID906H_Port.Items.Add(port.ToUpper());
+                comboBox_ID906H_Port.Items.Add(port);
             }
 
             // With exactly one serial port present it is preselected; otherwise the saved port is
@@ -31,8 +31,8 @@ namespace ZapisovaniKarty
             // box empty.
             if (ports.Count() == 1)
                 comboBox_ID906H_Port.Text = ports[0];
-            else if (!string.IsNullOrWhiteSpace(Properties.Settings.Default.CteckaKaret_Port) && ports.Contains(Properties.Settings.Default.CteckaKaret_Port.ToUpper()))
-                comboBox_ID906H_Port.Text = Properties.Settings.Default.CteckaKaret_Port.ToUpper();
+            else if (!string.IsNullOrWhiteSpace(Properties.Settings.Default.CteckaKaret_Port) && ports.Contains(Properties.Settings.Default.CteckaKaret_Port))
+                comboBox_ID906H_Port.Text = Properties.Settings.Default.CteckaKaret_Port;
         }
 
         /// <summary>
@@ -317,7 +317,7 @@ namespace ZapisovaniKarty
         /// Polls every 5 ms for at most 300 ticks, roughly 1.5 s, and then returns without an
         /// error. Callers must check VysledekOperace, which is still 0 after a timeout.
         /// </summary>
-        private void CekaniNaDokonceniOperace(ID906H cardReader)
+        internal void CekaniNaDokonceniOperace(ID906H cardReader)
         {
             int tickCount = 0;
 
