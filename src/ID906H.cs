@@ -16,7 +16,7 @@ class ID906H : IDisposable
     private int bytesCount = 4;
     private string rxdata;
     private Stavy stav;
-    private bool ZpracovavamKartu = false;
+    private byte[] odpoved = new byte[0];
     private SynchronizationContext context;
     private Timer pollTimer;
 
@@ -156,13 +156,9 @@ class ID906H : IDisposable
 
     private void serialPort_DataReceived(object sender, SerialDataReceivedEventArgs e)
     {
-        // The serial library raises DataReceived on a worker thread; this flag skips overlapping
-        // calls instead of queuing them. Bytes left unread by a skipped call stay in the buffer
-        // until the next event.
-        if (ZpracovavamKartu)
-            return;
-
-        ZpracovavamKartu = true;
+        // The serial library raises DataReceived on worker threads; overlapping calls wait here in
+        // turn, so each reads what has arrived by then.
+        Monitor.Enter(this);
 
         try
         {
@@ -172,10 +168,9 @@ class ID906H : IDisposable
                 byte[] data = new byte[count];
                 serialPort.Read(data, 0, count);
 
-                // The first byte of each received chunk decides how the whole chunk is treated, so
-                // a tag frame split so that a chunk starts mid-frame goes to the reply branch
-                // instead.
-                if (data.Count() > 0 && data[0] == 0x28)
+                // A chunk that starts a tag frame, or continues one begun in an earlier chunk, goes
+                // to the tag parser; any other chunk is part of a command reply.
+                if (data.Count() > 0 && (data[0] == 0x28 || stav != Stavy.Klid))
                 {
                     for (int i = 0; i < data.Length; ++i)
                     {
@@ -218,15 +213,14 @@ class ID906H : IDisposable
                             case Stavy.PrijataData:
                                 if (data[i] == 0x29)
                                 {
-                                    // The ID is parsed as hexadecimal, and IdTag is read later by
-                                    // the posted delegate. A newer tag could overwrite it before
-                                    // that delegate runs.
+                                    // The ID is parsed as hexadecimal, and the posted delegate gets
+                                    // it as its state, so a newer tag cannot overwrite it first.
                                     if (ulong.TryParse(rxdata, NumberStyles.HexNumber, null, out IdTag))
                                     {
-                                        context.Post(delegate
+                                        context.Post(delegate (object tag)
                                         {
-                                            PrijatIdTag(IdTag);
-                                        }, null);
+                                            PrijatIdTag((ulong)tag);
+                                        }, IdTag);
                                     }
                                     init();
                                 }
@@ -240,12 +234,19 @@ class ID906H : IDisposable
                 }
                 else
                 {
+                    // A reply can arrive in several chunks, so they are collected until the reply
+                    // ends with ETX 0x03 and holds the offsets that its command letter uses below.
+                    odpoved = odpoved.Concat(data).ToArray();
+                    if (odpoved.Last() != 0x03 || odpoved.Length < (odpoved.Length > 1 && odpoved[1] == 'R' ? 15 : 12))
+                        return;
+
+                    data = odpoved;
+                    odpoved = new byte[0];
+
                     try
                     {
                         // Reply layout: the command letter is at offset 1, read data is at offsets
-                        // 11 to 14, and a write reply carries 'O','K' at offsets 10 and 11. A
-                        // reply shorter than this throws, but the finally still marks the
-                        // operation complete.
+                        // 11 to 14, and a write reply carries 'O','K' at offsets 10 and 11.
                         if (data[1] == 'R')
                         {
                             VysledekOperace = 1;
@@ -276,7 +277,7 @@ class ID906H : IDisposable
         }
         finally
         {
-            ZpracovavamKartu = false;
+            Monitor.Exit(this);
         }
     }
 

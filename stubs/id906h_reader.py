@@ -11,10 +11,12 @@ import os
 import pty
 import select
 import sys
+import time
 import tty
 
 STX, ETX = 0x02, 0x03
 FRAME_LENGTH = {ord("W"): 18, ord("R"): 14}
+BYTE_TIME = 10 / 9600  # a start bit, eight data bits and a stop bit at 9600 baud
 
 
 def main():
@@ -42,7 +44,7 @@ def main():
                     card_hex = line.strip().upper()
                     if card_hex:
                         card = int(card_hex, 16)
-                        os.write(master, b"(" + card_hex + b")")
+                        send(master, b"(" + card_hex + b")")
                         print("tag", card_hex.decode(), flush=True)
             if master in readable:
                 received += os.read(master, 256)
@@ -73,7 +75,13 @@ def answer(master, frame, card, blocks):
         reply += blocks.get((target, address), bytes(4))
     else:
         return
-    os.write(master, bytes(reply) + bytes([0, 0, ETX]))
+    send(master, bytes(reply) + bytes([0, 0, ETX]))
+
+
+def send(master, data):
+    for byte in data:
+        os.write(master, bytes([byte]))
+        time.sleep(BYTE_TIME)
 
 
 if __name__ == "__main__":

@@ -139,6 +139,13 @@ namespace ZapisovaniKarty
                     return;
                 }
 
+                // Each character is stored in one byte, so one above code 255 cannot be written.
+                if (textBox_CarovyKod.Text.Any(znak => znak > 255))
+                {
+                    MessageBox.Show("Čárový kód obsahuje znak, který do čipu nelze uložit. Opravte čárový kód.", "Varování", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return;
+                }
+
                 Cursor = Cursors.WaitCursor;
                 Application.DoEvents();
 
@@ -380,6 +387,7 @@ namespace ZapisovaniKarty
         {
             textBox_CarovyKod.Text = "";
             label_Info.ForeColor = System.Drawing.Color.Gray;
+            button_ZapsatKartu.Enabled = true;
         }
 
         private void button_ZapsatKartu_Click(object sender, EventArgs e)

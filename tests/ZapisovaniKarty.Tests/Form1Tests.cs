@@ -70,6 +70,28 @@ namespace ZapisovaniKarty.Tests
                 Helpers.Control<ComboBox>(form, "comboBox_ID906H_Port").SelectedItem = StandInReader.Port;
                 ListBox history = Helpers.Control<ListBox>(form, "listBox_History");
 
+                // A character above code 255 is refused with a warning once the card is presented,
+                // and nothing enters the history.
+                Helpers.Control<TextBox>(form, "textBox_CarovyKod").Text = "č123";
+                Helpers.Control<Button>(form, "button_ZapsatKartu").PerformClick();
+                string caption = null;
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+                timer.Tick += delegate
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(open => !(open is Form1));
+                    if (box != null)
+                    {
+                        caption = box.Text;
+                        timer.Stop();
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                reader.Present(Helpers.Card);
+                StandInReader.PumpUntil(() => caption != null);
+                Assert.Equal("Varování", caption);
+                Assert.Empty(history.Items);
+
                 foreach (string code in new[] { "1234", "ABCD1234" })
                 {
                     Helpers.WriteCode(form, reader, code);

@@ -60,6 +60,13 @@ namespace ZapisovaniKarty.Tests
 
                     Assert.Equal(code, ReadWithDialog(form, reader));
                 }
+
+                // A code armed when the dialog opens is cleared as it closes, and a new one can be
+                // armed again.
+                Helpers.Control<TextBox>(form, "textBox_CarovyKod").Text = "5678";
+                Helpers.Control<Button>(form, "button_ZapsatKartu").PerformClick();
+                ReadWithDialog(form, reader);
+                Assert.True(Helpers.Control<Button>(form, "button_ZapsatKartu").Enabled);
             }
         }
     }
