@@ -303,26 +303,15 @@ class ID906H : IDisposable
 
         TxBuff[0] = 0x02;
         TxBuff[1] = Convert.ToByte(prikaz);
-        byte[] cNum = new byte[8];
-        long i = (long)cisloKarty;
 
-        cNum[0] = (byte)(i >> 56);
-        cNum[1] = (byte)(i >> 48);
-        cNum[2] = (byte)(i >> 40);
-        cNum[3] = (byte)(i >> 32);
-        cNum[4] = (byte)(i >> 24);
-        cNum[5] = (byte)(i >> 16);
-        cNum[6] = (byte)(i >> 8);
-        cNum[7] = (byte)(i);
-
-        TxBuff[2] = cNum[0];
-        TxBuff[3] = cNum[1];
-        TxBuff[4] = cNum[2];
-        TxBuff[5] = cNum[3];
-        TxBuff[6] = cNum[4];
-        TxBuff[7] = cNum[5];
-        TxBuff[8] = cNum[6];
-        TxBuff[9] = cNum[7];
+        TxBuff[2] = (byte)(cisloKarty >> 56);
+        TxBuff[3] = (byte)(cisloKarty >> 48);
+        TxBuff[4] = (byte)(cisloKarty >> 40);
+        TxBuff[5] = (byte)(cisloKarty >> 32);
+        TxBuff[6] = (byte)(cisloKarty >> 24);
+        TxBuff[7] = (byte)(cisloKarty >> 16);
+        TxBuff[8] = (byte)(cisloKarty >> 8);
+        TxBuff[9] = (byte)cisloKarty;
 
         TxBuff[10] = adresaBloku;
 
