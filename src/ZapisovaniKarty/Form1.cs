@@ -3,7 +3,6 @@ using System.IO.Ports;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using System.Data;
 using System.Threading;
 
 namespace ZapisovaniKarty
@@ -50,7 +49,7 @@ namespace ZapisovaniKarty
                     if (id906 == null)
                     {
                         id906 = new ID906H();
-                        id906.ComPort = comboBox_ID906H_Port.Text.ToString();
+                        id906.ComPort = comboBox_ID906H_Port.Text;
                         // Eight bytes means the reader's tag header must carry sixteen hex digits
                         // before the closing byte, unless that byte arrives earlier.
                         id906.BytesCount = 8;
@@ -64,7 +63,7 @@ namespace ZapisovaniKarty
                     // can be queued for a reader that is not there.
                     textBox_CarovyKod.Enabled = false;
                     ErrorLog.WriteException(ex);
-                    System.Windows.Forms.MessageBox.Show("Nelze otevřít port pro čtečku karet.", "Chyba", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    MessageBox.Show("Nelze otevřít port pro čtečku karet.", "Chyba", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
             }
 
@@ -72,8 +71,8 @@ namespace ZapisovaniKarty
         }
 
         /// <summary>
-        /// Despite the flag name, the card reader is closed in both cases; the flag only decides
-        /// whether the scanner port is closed as well.
+        /// Always closes the card reader; unless only the card reader is asked for, the scanner
+        /// port is closed as well.
         /// </summary>
         public void ZavriPorty(bool pouzeCteckaKaret)
         {
@@ -362,11 +361,8 @@ namespace ZapisovaniKarty
         {
             if (!string.IsNullOrWhiteSpace(comboBox_ID906H_Port.Text))
             {
-                if (!string.IsNullOrWhiteSpace(comboBox_ID906H_Port.Text))
-                {
-                    Properties.Settings.Default.CteckaKaret_Port = comboBox_ID906H_Port.Text;
-                    Properties.Settings.Default.Save();
-                }
+                Properties.Settings.Default.CteckaKaret_Port = comboBox_ID906H_Port.Text;
+                Properties.Settings.Default.Save();
 
                 ZavriPorty(false);
                 OtevriPorty(true);
@@ -376,7 +372,7 @@ namespace ZapisovaniKarty
         private void button_NacistKartu_Click(object sender, EventArgs e)
         {
             // The card reader port is released before the read dialog opens, because that dialog
-            // receives the port name and presumably opens the same port itself.
+            // opens the same port itself.
             ZavriPorty(false);
 
             NacistKartu frm = new NacistKartu(comboBox_ID906H_Port.Text.Trim(), this);
@@ -404,7 +400,7 @@ namespace ZapisovaniKarty
         {
             if (Properties.Settings.Default.CatchEnter)
             {
-                if (e.KeyChar == ((char)13)) // enter?
+                if (e.KeyChar == (char)Keys.Enter)
                 {
                     button_ZapsatKartu.PerformClick();
                 }

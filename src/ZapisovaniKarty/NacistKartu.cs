@@ -30,7 +30,7 @@ namespace ZapisovaniKarty
             catch (Exception ex)
             {
                 ErrorLog.WriteException(ex);
-                System.Windows.Forms.MessageBox.Show("Nelze otevřít port pro čtečku karet.", "Chyba", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show("Nelze otevřít port pro čtečku karet.", "Chyba", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
         }
 
